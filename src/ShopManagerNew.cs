@@ -137,9 +137,8 @@ public class ShopManagerNew : MonoBehaviour
         GameState.GetInstance.secondaryWeapon = (GameState.AllGuns)
             PlayerPrefs.GetInt("secWeaponGun", 0);
         
-        // Both fields read the stored secondary weapon. The rest of the class reads GameState
-        // directly instead of these fields.
-        primaryWeapon = GameState.GetInstance.secondaryWeapon;
+        // The rest of the class reads GameState directly instead of these fields.
+        primaryWeapon = GameState.GetInstance.primaryWeapon;
         secondaryWeapon = GameState.GetInstance.secondaryWeapon;
 
         // Exactly 12 slots are allocated. The configuration must not contain more weapons than
