@@ -216,10 +216,16 @@ namespace UnityEngine
         private const string FileName = "PlayerPrefs.txt";
         private static readonly Dictionary<string, int> values = Load();
 
-        private static Dictionary<string, int> Load() =>
-            File.Exists(FileName)
-                ? File.ReadLines(FileName).Select(line => line.Split('=')).ToDictionary(pair => pair[0].Trim(), pair => int.Parse(pair[1]))
-                : new Dictionary<string, int>();
+        /// <summary>Reads "key=value" lines; where a key stands twice, as after a hand edit, the later line wins.</summary>
+        private static Dictionary<string, int> Load()
+        {
+            var loaded = new Dictionary<string, int>();
+            foreach (string[] pair in File.Exists(FileName) ? File.ReadLines(FileName).Select(line => line.Split('=')).Where(pair => pair.Length == 2) : new string[0][])
+            {
+                loaded[pair[0].Trim()] = int.Parse(pair[1]);
+            }
+            return loaded;
+        }
 
         public static int GetInt(string key) => GetInt(key, 0);
 
