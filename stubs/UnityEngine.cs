@@ -220,9 +220,13 @@ namespace UnityEngine
         private static Dictionary<string, int> Load()
         {
             var loaded = new Dictionary<string, int>();
-            foreach (string[] pair in File.Exists(FileName) ? File.ReadLines(FileName).Select(line => line.Split('=')).Where(pair => pair.Length == 2) : new string[0][])
+            foreach (string line in File.Exists(FileName) ? File.ReadLines(FileName) : Enumerable.Empty<string>())
             {
-                loaded[pair[0].Trim()] = int.Parse(pair[1]);
+                string[] pair = line.Split('=');
+                if (pair.Length == 2)
+                {
+                    loaded[pair[0].Trim()] = int.Parse(pair[1]);
+                }
             }
             return loaded;
         }
