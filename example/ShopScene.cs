@@ -171,7 +171,7 @@ public class ShopScene
     private static GameObject Child(GameObject parent, string name)
     {
         GameObject child = new GameObject(name);
-        child.transform.parent = parent?.transform;
+        child.transform.parent = parent.transform;
         return child;
     }
 
