@@ -217,8 +217,6 @@ public class ShopManagerNew : MonoBehaviour
         
         // The tutorial's primary step uses child 0 and its secondary step uses child 1, matching
         // the index checks in PreviewSelected.
-        WeaponScrollItem defaultWeapon = ScrollContent.transform.GetChild(0).GetComponent<WeaponScrollItem>();
-
         WeaponScrollItem firstWeapon = ScrollContent.transform.GetChild(1).GetComponent<WeaponScrollItem>();
         selectedWeaponItem      = scrollItems[0];
         selectedWeaponIndex     = 0;
@@ -618,13 +616,9 @@ public class ShopManagerNew : MonoBehaviour
 
         float spacing = contentRect.GetComponent<HorizontalLayoutGroup>().spacing;
 
-        HorizontalLayoutGroup hLayoutGroup = contentRect.GetComponent<HorizontalLayoutGroup>();
-
-        float diff = 0;
-
         // Offset shifts the content left by one item per index past the first, with one less gap
         // than items. Example: size 200, spacing 20, index 3 gives 200*2 + 20*1 = 420.
-        diff = (size) * (index-1) + (spacing) * (index-2);
+        float diff = size * (index-1) + spacing * (index-2);
 
         Vector2 newPos = new Vector2(initialAnchorsMin.x - diff, initialAnchorsMin.y);
         contentRect.offsetMin = newPos;
@@ -1007,20 +1001,17 @@ public class ShopManagerNew : MonoBehaviour
             if (selectedWeapon.currency == "soft")
             {
                 currencyAvailable = GameStatisticsManager.Instance.totalCash;
-                }
+            }
             else
             {
                 currencyAvailable = GameStatisticsManager.Instance.totalMedals;
-                }
+            }
                 
             currencyRequired = selectedWeapon.price;
             currencyType     = selectedWeapon.currency;
         }
         else if (PlayerPrefs.GetInt("WeaponLevel" + selectedWeaponItem.key, 0) <= selectedWeapon.maxUpgrades)
         {
-            int currentWeaponLevel =
-                PlayerPrefs.GetInt("WeaponLevel" + selectedWeaponItem.key, 0);
-
             if (selectedWeapon.upgradeCurrency == "soft")
             {
                 currencyAvailable = GameStatisticsManager.Instance.totalCash;
@@ -1241,14 +1232,10 @@ public class ShopManagerNew : MonoBehaviour
         
         scrollItems.Clear();
 
-        Vector2 newPos = new Vector2();
-
-
-
         for (int i = 0; i < items + 2; i++)
         {
             
-            newPos = new Vector2(contentRect.anchorMax.x + itemWidth, contentRect.anchorMax.y);
+            Vector2 newPos = new Vector2(contentRect.anchorMax.x + itemWidth, contentRect.anchorMax.y);
             contentRect.anchorMax = newPos;
             
             GameObject newScrollItem;
@@ -1485,8 +1472,7 @@ public class ShopManagerNew : MonoBehaviour
                 WeaponProperties.Weapons weaponB = weapons[j];
                 if (weaponB.order < weaponA.order)    
                 {    
-                    WeaponProperties.Weapons swapHolder = new WeaponProperties.Weapons();    
-                    swapHolder = weaponA;
+                    WeaponProperties.Weapons swapHolder = weaponA;
                     weaponA = weaponB;
                     weaponB = swapHolder;
                     
