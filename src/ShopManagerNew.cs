@@ -1225,7 +1225,7 @@ public class ShopManagerNew : MonoBehaviour
     //Dynamically creates scroll items on screen//
     {
         //To make adjust space between scroll items
-        int spaceBetweenObjects = 232 - (int)((float)Screen.width / (float)Screen.height * 130);
+        int spaceBetweenObjects = 232 - (int)((float)Screen.width / Screen.height * 130);
         if (spaceBetweenObjects < 0) spaceBetweenObjects = 0;
         
         contentRect.gameObject.GetComponent<HorizontalLayoutGroup>().spacing = spaceBetweenObjects;
@@ -1242,7 +1242,7 @@ public class ShopManagerNew : MonoBehaviour
 
             if (i < items)
             {
-                newScrollItem = (GameObject) Instantiate(ScrollItem);
+                newScrollItem = Instantiate(ScrollItem);
 
                 bool hasUnlocked = false;
 
@@ -1290,7 +1290,7 @@ public class ShopManagerNew : MonoBehaviour
             }
             else if (i == items)
             {
-                newScrollItem = (GameObject) Instantiate(GScrollItem);
+                newScrollItem = Instantiate(GScrollItem);
                 selectedGrenadeItem = newScrollItem.GetComponent<GrenadeScrollItem>();
                 Button newitemBtn = newScrollItem.GetComponent<Button>();
                 newitemBtn.onClick.AddListener(PreviewSelectedGrenade);
@@ -1302,7 +1302,7 @@ public class ShopManagerNew : MonoBehaviour
             }
             else
             {
-               newScrollItem = (GameObject) Instantiate(GScrollItem);
+               newScrollItem = Instantiate(GScrollItem);
                selectedArmorItem = newScrollItem.GetComponent<GrenadeScrollItem>();
                Button newitemBtn = newScrollItem.GetComponent<Button>();
                newitemBtn.onClick.AddListener(PreviewSelectedArmor);
