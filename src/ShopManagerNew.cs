@@ -1320,11 +1320,11 @@ public class ShopManagerNew : MonoBehaviour
             newScrollItem.transform.localScale = new Vector3(1f, 1f, 1f);
         }
 
-        // Tutorial animator slots 0 (shop_opened) and 2 (primary_confirmed) point at the first two
+        // The tutorial animator slots of shop_opened and primary_confirmed point at the first two
         // weapon images, which the tutorial asks the player to tap. This needs at least two
         // weapons.
-        tutorialStateAnimators[0] = scrollItems[0].gunImage.GetComponent<Animator>();
-        tutorialStateAnimators[2] = scrollItems[1].gunImage.GetComponent<Animator>();
+        tutorialStateAnimators[(int) TutorialState.shop_opened] = scrollItems[0].gunImage.GetComponent<Animator>();
+        tutorialStateAnimators[(int) TutorialState.primary_confirmed] = scrollItems[1].gunImage.GetComponent<Animator>();
         
         initialAnchorsMax = contentRect.anchorMax;
         initialAnchorsMin = contentRect.anchorMin;
@@ -1390,9 +1390,9 @@ public class ShopManagerNew : MonoBehaviour
 
         // Only the first five states, shop_opened through secondary_confirmed, are reported as
         // funnel steps 1 to 5.
-        if ((int)tState < 5)
+        if (tState < TutorialState.shop_closed)
         {
-            int funnelStep = ((int) tState) + 1;
+            int funnelStep = (int) tState + 1;
             string stepDescription = tState.ToString();
 
             AnalyticsManager.GetInstance.FunnelTutorialWithStep(funnelStep, stepDescription);
