@@ -217,7 +217,7 @@ public class ShopManagerNew : MonoBehaviour
         
         // The tutorial's primary step uses child 0 and its secondary step uses child 1, matching
         // the index checks in PreviewSelected.
-        WeaponScrollItem firstWeapon = ScrollContent.transform.GetChild(1).GetComponent<WeaponScrollItem>();
+        WeaponScrollItem secondWeapon = ScrollContent.transform.GetChild(1).GetComponent<WeaponScrollItem>();
         selectedWeaponItem      = scrollItems[0];
         selectedWeaponIndex     = 0;
         PreviewUpdated();
@@ -233,7 +233,7 @@ public class ShopManagerNew : MonoBehaviour
                 Purchase();
                 SelectPrimary();
                 
-                PreviewScrollItem(firstWeapon);
+                PreviewScrollItem(secondWeapon);
                 Purchase();
                 SelectSecondary();
                 PlayerPrefs.SetInt("FirstLoadTest", 1);
@@ -1137,17 +1137,17 @@ public class ShopManagerNew : MonoBehaviour
             return;
         }
 
-        bool hasEnoughFunds = false;
+        bool hasPurchased = false;
 
         // The purchase key is built from the AllGuns enum name, which matches item.key as used by
         // the other purchase checks.
         if(PlayerPrefs.GetInt("WeaponPurchased"+ (GameState.AllGuns) selectedWeaponItem.weapon.usedGameIndex, 0)==1)
         {
-            hasEnoughFunds = true;
+            hasPurchased = true;
         }
 
 
-        if (hasEnoughFunds)
+        if (hasPurchased)
         {
             if (GameState.GetInstance.secondaryWeapon != (GameState.AllGuns) selectedWeaponItem.weapon.usedGameIndex)
             {
@@ -1181,15 +1181,15 @@ public class ShopManagerNew : MonoBehaviour
             return;
         }
 
-        bool hasEnoughFunds = false;
+        bool hasPurchased = false;
 
         if (PlayerPrefs.GetInt("WeaponPurchased" + (GameState.AllGuns) selectedWeaponItem.weapon.usedGameIndex, 0) == 1)
         {
-            hasEnoughFunds = true;
+            hasPurchased = true;
         }
 
 
-        if (hasEnoughFunds)
+        if (hasPurchased)
         {
             if (GameState.GetInstance.primaryWeapon != (GameState.AllGuns) selectedWeaponItem.weapon.usedGameIndex)
             {
